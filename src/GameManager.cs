@@ -83,7 +83,7 @@ public class GameManager : MonoBehaviour {
 	public static int friendWin;
 	public static int enemyWin;
 	private bool gameStart;
-	private static int roundNumber;
+	public static int roundNumber;
 	private float weaponStatus;
 	private float shieldStatus;
 	private float helmetStatus;

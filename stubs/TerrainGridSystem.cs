@@ -1,0 +1,20 @@
+// Stand-in for the grid asset's TGS.TerrainGridSystem: a plain holder of the highlight settings
+// that GameManager sets; no grid is drawn.
+using UnityEngine;
+
+namespace TGS
+{
+    public enum HighlightMode { None, Cells, Territories }
+
+    public class TerrainGridSystem : MonoBehaviour
+    {
+        public static TerrainGridSystem instance;
+        public HighlightMode highlightMode = HighlightMode.Territories;
+        public Color territoryHighlightColor = new Color(1f, 1f, 1f, 1f);
+        /// <summary>Set by SetHighlight in the asset; nothing here highlights, so clearing empties it.</summary>
+        public bool highlighted = true;
+
+        void Awake() => instance = this;
+        public void ClearHighlights() => highlighted = false;
+    }
+}
