@@ -156,7 +156,7 @@ public class PlayerController : MonoBehaviour
 				}
 			if (firstPersonOK) {
 				Vector3 idoray = ido2;
-				if (camstate != ThirdPersonCamera.CamStates.FirstPerson) {
+				if (camstate == ThirdPersonCamera.CamStates.FirstPerson) {
 					if (idoray != Vector3.zero &&v>0 && camstate == ThirdPersonCamera.CamStates.FirstPerson) { // ターゲット設定　なおかつVertが0以上
 						transform.rotation = Quaternion.LookRotation (idoray);
 					}

@@ -26,12 +26,11 @@ public static class Play
     }
 
     /// <summary>From the title, as a player starts it: Joystick1Button1 for dominion, else Joystick1Button0.</summary>
+    /// <summary>"Main" is built and has not run a frame yet.</summary>
     public static GameManager StartGame(bool dominion = false)
     {
-        Reset();
         Load("Title");
         Host.Run(dominion ? "0.02 Joystick1Button1" : "0.02 Joystick1Button0");
-        Host.Run("0.02");
         return Manager;
     }
 
