@@ -217,7 +217,7 @@ public class FriendAI : MonoBehaviour
             isAttacking = true;
             if (currentTarget != null)
             {
-                HandleDirection(-currentTarget.position);
+                HandleDirection(currentTarget.position - transform.position);
             }
             anim.SetTrigger("Slash1H");
             // isAttacking is cleared by AttackDelay after 0.2 s.
