@@ -157,7 +157,9 @@ namespace UnityEngine
             if (!methods.TryGetValue(key, out var m))
                 methods[key] = m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null || m.GetParameters().Length != args.Length) return false;
-            m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null);
+            // As in the engine, an exception in a script is logged and the frame goes on.
+            try { m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null); }
+            catch (Exception e) { Debug.LogError(e); }
             return true;
         }
 
@@ -349,9 +351,16 @@ namespace UnityEngine
 
     public static class Debug
     {
+        /// <summary>Each error logged, once, as the console shows them collapsed.</summary>
         public static readonly List<string> errors = new List<string>();
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogError(object message) { errors.Add(message.ToString()); Console.Error.WriteLine(message); }
+
+        public static void LogError(object message)
+        {
+            if (errors.Contains(message.ToString())) return;
+            errors.Add(message.ToString());
+            Console.Error.WriteLine(message);
+        }
     }
 
     public static class Cursor
