@@ -4,14 +4,14 @@ using UnityEngine;
 
 namespace TGS
 {
-    public enum HighlightMode { None, Cells, Territories }
+    public enum HighlightMode { None, Territories }
 
     public class TerrainGridSystem : MonoBehaviour
     {
         public static TerrainGridSystem instance;
         public HighlightMode highlightMode = HighlightMode.Territories;
         public Color territoryHighlightColor = new Color(1f, 1f, 1f, 1f);
-        /// <summary>Set by SetHighlight in the asset; nothing here highlights, so clearing empties it.</summary>
+        /// <summary>Whether territories are shown highlighted, until ClearHighlights.</summary>
         public bool highlighted = true;
 
         void Awake() => instance = this;
