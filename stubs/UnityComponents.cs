@@ -57,6 +57,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public Dictionary<string, (string method, float time)[]> clips = new Dictionary<string, (string, float)[]>();
+        readonly Dictionary<string, int> changes = new Dictionary<string, int>();
 
         public void SetTrigger(string name) => Play(name, null);
         public void SetFloat(string name, float value) => Set(name, value);
@@ -65,9 +66,11 @@ namespace UnityEngine
 
         void Set(string name, object value)
         {
-            bool changed = !parameters.TryGetValue(name, out var old) || !old.Equals(value);
+            if (parameters.TryGetValue(name, out var old) && old.Equals(value)) return;
             parameters[name] = value;
-            if (changed) Play(name + "=" + Convert.ToString(value, CultureInfo.InvariantCulture), () => value.Equals(parameters[name]));
+            // A state's clip goes on until the parameter next changes.
+            int change = changes[name] = changes.GetValueOrDefault(name) + 1;
+            Play(name + "=" + Convert.ToString(value, CultureInfo.InvariantCulture), () => changes[name] == change);
         }
 
         void Play(string clip, Func<bool> loops)
