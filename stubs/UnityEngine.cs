@@ -149,12 +149,19 @@ namespace UnityEngine
             Send("Awake");
         }
 
-        // Calls this script's method of that name, public or not; false when it has none.
+        // This script's method of that name, public or not.
+        MethodInfo Method(string name)
+        {
+            var key = (GetType(), name);
+            if (!methods.TryGetValue(key, out var m))
+                methods[key] = m = GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return m;
+        }
+
+        // Calls the method of that name; false when the script has none.
         internal bool Send(string method, params object[] args)
         {
-            var key = (GetType(), method);
-            if (!methods.TryGetValue(key, out var m))
-                methods[key] = m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var m = Method(method);
             if (m == null || m.GetParameters().Length != args.Length) return false;
             // As in the engine, an exception in a script is logged and the frame goes on.
             try { m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null); }
@@ -166,8 +173,7 @@ namespace UnityEngine
 
         public void StartCoroutine(string methodName)
         {
-            var routine = (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null);
-            Resume(routine);
+            Resume((IEnumerator)Method(methodName).Invoke(this, null));
         }
 
         void Resume(IEnumerator routine)
