@@ -354,9 +354,9 @@ public class EnemyAI2 : MonoBehaviour
     void UpdateTarget()
     {
         Transform nearest = null;
-        // Starting at detectRange means targets farther than that are never picked, and none
-        // leaves currentTarget null.
-        float minDist = detectRange;
+        // In Wander a target must lie within detectRange; while chasing or fighting, the nearest
+        // within disengageRange is taken. With none, currentTarget is null.
+        float minDist = state == State.Wander ? detectRange : disengageRange;
 
         // Player & Friend 전부 검사
         foreach (var p in GameObject.FindGameObjectsWithTag("Player"))
@@ -386,9 +386,9 @@ public class EnemyAI2 : MonoBehaviour
         float dotFwd = Vector3.Dot(dir, camFwd);
         float dotRt = Vector3.Dot(dir, camRt);
 
-        // While attacking, facing follows the target's world position instead of the
-        // camera-relative direction.
-        if (isAttacking)
+        // While attacking (with a target left), facing follows the direction to the target
+        // instead of the movement direction.
+        if (isAttacking && currentTarget)
         {
             FaceTarget(currentTarget.transform.position);
             return;
@@ -415,15 +415,17 @@ public class EnemyAI2 : MonoBehaviour
     {
         Vector3 toTarget = targetPos - transform.position;
         toTarget.y = 0f;
+        // Camera-relative, as in HandleDirection: FaceCamera turns the root to the camera heading.
+        float x = Vector3.Dot(toTarget, transform.right), z = Vector3.Dot(toTarget, transform.forward);
 
         // 지배적 축 기반 2D 스프라이트 방향 동기화
-        if (Mathf.Abs(toTarget.x) > Mathf.Abs(toTarget.z))
+        if (Mathf.Abs(x) > Mathf.Abs(z))
         {
-            currentDirection = toTarget.x > 0 ? right : left;
+            currentDirection = x > 0 ? right : left;
         }
         else
         {
-            currentDirection = toTarget.z > 0 ? back : front;
+            currentDirection = z > 0 ? back : front;
         }
 
         SetDirection(currentDirection);

@@ -331,9 +331,9 @@ public class FriendAI : MonoBehaviour
     void UpdateTarget()
     {
         Transform nearest = null;
-        // Only enemies closer than detectRange can be chosen; with none, currentTarget becomes
-        // null.
-        float minDist = detectRange;
+        // In Wander an enemy must lie within detectRange; while chasing or fighting, the nearest
+        // within disengageRange is taken. With none, currentTarget becomes null.
+        float minDist = state == State.Wander ? detectRange : disengageRange;
 
         // Enemy 전부 검사
         foreach (var enemy   in GameObject.FindGameObjectsWithTag("Enemy"))

@@ -185,12 +185,12 @@ public class GameManager : MonoBehaviour {
 		friendAreaNumber++;
 		friendImage.SetActive (true);
 		audioSource.PlayOneShot (friendAreaSound);
-		// In dominion mode, reaching 30 ends the round. Each further capture while at 30 schedules
-		// RoundEnd again.
+		// In dominion mode, reaching 30 ends the round; questEnd schedules RoundEnd only once.
 		if (friendAreaNumber >= 30) {
 			friendAreaNumber = 30;
-			if (dominionMode) 
+			if (dominionMode && !questEnd) 
 			{
+				questEnd = true;
 				Invoke ("RoundEnd", 2f);
 			}
 		}
@@ -216,8 +216,9 @@ public class GameManager : MonoBehaviour {
 		audioSource.PlayOneShot (enemyAreaSound);
 		if (enemyAreaNumber >= 30) {
 			enemyAreaNumber = 30;
-			if (dominionMode) 
+			if (dominionMode && !questEnd) 
 			{
+				questEnd = true;
 				Invoke ("RoundEnd", 2f);
 			}
 		}
@@ -639,10 +640,10 @@ public class GameManager : MonoBehaviour {
 			player.SetActive (false);
 			if (friendWin > enemyWin) {
 				playerTeam.SetActive (true);
-				endingBGM.SetActive (true);
+				endingBGM2.SetActive (true);
 			} else {
 				enemyTeam.SetActive (true);
-				endingBGM2.SetActive (true);
+				endingBGM.SetActive (true);
 			}
 			bgm.SetActive (false);
 			StartCoroutine ("ToBegin");

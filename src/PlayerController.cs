@@ -72,12 +72,14 @@ public class PlayerController : MonoBehaviour
 		v = Input.GetAxisRaw("Vertical");
 		r = Input.GetAxisRaw("Horizontal2");
 		firstPersonOK = true;
-		// Gravity builds up in ido.y only while airborne. On the ground the Rigidbody is made
-		// kinematic so it does not fight the controller.
+		// Gravity builds up in ido.y only while airborne; walking and standing keep it. On the
+		// ground it is cleared and the Rigidbody is made kinematic so it does not fight the
+		// controller.
 		if (!controller.isGrounded) {
 			ido.y -= gravity * Time.deltaTime;
 			controller.Move (ido * Time.deltaTime);
 		} else {
+			ido.y = 0f;
 			this.gameObject.GetComponent<Rigidbody> ().isKinematic = true;
 		}
 		Vector3 pos = transform.position;
@@ -148,7 +150,7 @@ public class PlayerController : MonoBehaviour
 				Camforward = Vector3.Scale (camPos.forward, new Vector3 (1, 0, 1)).normalized;
 				// Walk speed 0.05 scaled by stick input; ido2 keeps the direction for the turn
 				// below.
-				ido = v * Camforward * moveSpeed  + h * camPos.right * moveSpeed ;
+				ido = v * Camforward * moveSpeed  + h * camPos.right * moveSpeed + Vector3.up * ido.y;
 				ido2 = v * Camforward * moveSpeed + h * camPos.right * moveSpeed;
 				if (controller.enabled) {
 					controller.Move (ido * Time.deltaTime);				
@@ -210,7 +212,7 @@ public class PlayerController : MonoBehaviour
 	}
 	public void Zero2()
 	{
-		ido = Vector3.zero;
+		ido = Vector3.up * ido.y;
 		walkOK = false;
 		if (this.gameObject.tag == "Player") {
 			anim.SetFloat("Direction_X", 0f);

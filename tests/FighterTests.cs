@@ -183,20 +183,20 @@ public class FighterTests
         Assert.True(Part(enemy, "Right").activeSelf);
         Host.Run("1.5 Horizontal2=0.5");
         Assert.InRange(enemy.transform.forward.x, 0.99f, 1.01f);
-        Host.Run("1.5 Horizontal2=-0.5");
+        // The camera now looks along +X, so a target at -Z is on its right.
         AI(ally).enabled = false;
         Place(ally, -2, 6);
         Place(enemy, 0, 6);
         Host.Run("0.5");
         Place(ally, 0, 4);
-        bool frontBox = false;
+        bool rightBox = false;
         for (int frame = 0; frame < 300; frame++)
         {
             Host.Run("0.02");
-            frontBox |= Part(enemy, "FrontBox").activeSelf;
+            rightBox |= Part(enemy, "RightBox").activeSelf;
         }
-        Assert.True(frontBox);
-        Assert.True(Part(enemy, "Front").activeSelf);
+        Assert.True(rightBox);
+        Assert.True(Part(enemy, "Right").activeSelf);
     }
 
     [Fact]

@@ -73,7 +73,8 @@ public class PlayerTests
         Host.Run("0.02 Vertical=1");
         body.isKinematic = false;
         Host.Run("0.1");
-        Assert.InRange(player.transform.position.y, 0.5f, 0.99f);
+        // The fall speeds up: 0.12 s of it take the player below 0.8.
+        Assert.InRange(player.transform.position.y, 0.5f, 0.8f);
         Assert.False(body.isKinematic);
         Host.Run("1");
         Assert.Equal(0f, player.transform.position.y);

@@ -128,8 +128,11 @@ public class RoundTests
         gm.FriendAreaPlus();
         Host.Run("1.9");
         Assert.False(gm.friendWinObject.activeSelf);
+        gm.FriendAreaPlus();
         Host.Run("0.2");
         Assert.True(gm.friendWinObject.activeSelf);
+        // A capture after the thirtieth does not end the round again.
+        Host.Run("2");
         Assert.Equal(1, Played(gm, gm.winSound));
         Assert.Equal(1, GameManager.friendWin);
     }
@@ -206,7 +209,7 @@ public class RoundTests
         Assert.Equal("ROUND 3", Text(Round(false).roundText));
         var gm = Round(true);
         Assert.Same(gm, Play.Manager);
-        Assert.True(gm.playerTeam.activeSelf && gm.endingCamera.activeSelf && gm.endingCastle.activeSelf && gm.endingBGM.activeSelf);
+        Assert.True(gm.playerTeam.activeSelf && gm.endingCamera.activeSelf && gm.endingCastle.activeSelf && gm.endingBGM2.activeSelf);
         Assert.False(gm.enemyTeam.activeSelf || gm.player.activeSelf || gm.normalUI.activeSelf);
         Host.Run("12");
         Assert.InRange(Played(gm, gm.goodVoice), 2, 3);
