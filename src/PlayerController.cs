@@ -128,8 +128,7 @@ public class PlayerController : MonoBehaviour
 			// off a zero vector.
 			ido = v * Camforward * 5f+ h * camPos.right * 5f;
 			ido.y -= gravity * Time.deltaTime;
-			Vector3 idoray = ido;
-			transform.rotation = Quaternion.LookRotation (idoray + new Vector3 (0, 0.9f, 0));
+			transform.rotation = Quaternion.LookRotation (ido + new Vector3 (0, 0.9f, 0));
 			//プレーヤーの移動する向き
 			if (controller.enabled) {
 				controller.Move (ido * Time.deltaTime);
@@ -157,19 +156,18 @@ public class PlayerController : MonoBehaviour
 				}
 				}
 			if (firstPersonOK) {
-				Vector3 idoray = ido2;
 				if (camstate == ThirdPersonCamera.CamStates.FirstPerson) {
-					if (idoray != Vector3.zero &&v>0 && camstate == ThirdPersonCamera.CamStates.FirstPerson) { // ターゲット設定　なおかつVertが0以上
-						transform.rotation = Quaternion.LookRotation (idoray);
+					if (ido2 != Vector3.zero &&v>0 && camstate == ThirdPersonCamera.CamStates.FirstPerson) { // ターゲット設定　なおかつVertが0以上
+						transform.rotation = Quaternion.LookRotation (ido2);
 					}
-					if (idoray != Vector3.zero &&v>0&& camstate == ThirdPersonCamera.CamStates.FirstPerson&&!battleBegin) { // ターゲット設定　なおかつVertが0以上
-						transform.rotation = Quaternion.LookRotation (idoray);
+					if (ido2 != Vector3.zero &&v>0&& camstate == ThirdPersonCamera.CamStates.FirstPerson&&!battleBegin) { // ターゲット設定　なおかつVertが0以上
+						transform.rotation = Quaternion.LookRotation (ido2);
 					}
 				} else {
 					// Outside first person, the body turns smoothly toward the walk direction at
 					// rotateSpeed.
-					if (idoray != Vector3.zero) {
-						Quaternion targetRot = Quaternion.LookRotation (idoray);
+					if (ido2 != Vector3.zero) {
+						Quaternion targetRot = Quaternion.LookRotation (ido2);
 						transform.rotation = Quaternion.Slerp (transform.rotation, targetRot, Time.deltaTime * rotateSpeed);
 					}
 				}
