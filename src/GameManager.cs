@@ -93,7 +93,7 @@ public class GameManager : MonoBehaviour {
 	private int friendAreaNumber; //自分のチームエリア数
 	private int enemyAreaNumber; //敵チームエリア数
 	private bool questEnd; //ラウンド終了
-	private bool endinOK;//ゲームオーバー開始
+	private bool endingOK;//ゲームオーバー開始
 	private bool voiceOK;//エンディング時ボイス
 	private int endingComplete;//エンディング 2
 	private bool gameOverOK;//リザルト開始
@@ -350,15 +350,12 @@ public class GameManager : MonoBehaviour {
 				buttonOnce=true;
 				audioSource.PlayOneShot (buttonSound);
 				Invoke ("ButtonDelay", 2.5f);
-				bool success1 = IsAllCollected ();
-				bool success2 = IsAllCollected2 ();
-				bool success3 = IsAllCollected3 ();
 				// "Dom" is 1 only when all three collections are complete and "End" is still 0;
 				// every other case stores 0.
 				endingComplete = PlayerPrefs.GetInt ("End");
-				if (success1) {
-					if (success2) {
-						if (success3) {
+				if (IsAllCollected ()) {
+					if (IsAllCollected2 ()) {
+						if (IsAllCollected3 ()) {
 							if (endingComplete == 0) {
 								PlayerPrefs.SetInt ("Dom", 1); //完全決着
 								Invoke ("GameOver2", 2f);
@@ -400,7 +397,7 @@ public class GameManager : MonoBehaviour {
 		}
 		// Voice and Voice2 clear voiceOK, so the voice repeats every 4 to 6 s during the ending.
 		// The int Random.Range excludes 7.
-		if (endinOK) {
+		if (endingOK) {
 			if (friendWin > enemyWin) { 
 				if (!voiceOK) {
 					voiceOK = true;
@@ -518,7 +515,7 @@ public class GameManager : MonoBehaviour {
 		Application.Quit ();
 	}
 	/// <summary>
-	/// Opens the ranking panel and sends the score once; clearing endinOK stops the ending branch
+	/// Opens the ranking panel and sends the score once; clearing endingOK stops the ending branch
 	/// in Update.
 	/// </summary>
 	public void GCountPlus(){ //ランキングシーンにリスタート１
@@ -529,7 +526,7 @@ public class GameManager : MonoBehaviour {
 			rankingOK = true;
 			rankingPanel.SetActive (true);
 			rankB.EndRun (0, score);
-			endinOK = false;
+			endingOK = false;
 		}
 	}
 	private bool IsAllCollected() //アイコン全取得
@@ -628,8 +625,8 @@ public class GameManager : MonoBehaviour {
 	}
 
 	void ToEnding(){
-		if (!endinOK) {
-			endinOK = true;
+		if (!endingOK) {
+			endingOK = true;
 			normalUI.SetActive (false);
 			enemyWinObject.SetActive (false);
 			friendWinObject.SetActive (false);
@@ -659,7 +656,7 @@ public class GameManager : MonoBehaviour {
 			endingCastle.SetActive (false);
 			playerTeam.SetActive (false);
 			enemyTeam.SetActive (false);
-			endinOK=false;
+			endingOK=false;
 		}
 
 }
