@@ -390,7 +390,7 @@ public class EnemyAI2 : MonoBehaviour
         // instead of the movement direction.
         if (isAttacking && currentTarget)
         {
-            FaceTarget(currentTarget.transform.position);
+            FaceTarget(currentTarget.position);
             return;
         }
 
